@@ -1,0 +1,9 @@
+namespace SelroTia.Managers
+{
+    interface IDataManager
+    {
+        void OnUpdateStart();
+        void OnUpdateData();
+        void OnUpdateUI();
+    }
+}

@@ -1,0 +1,8 @@
+namespace SelroTia
+{
+    internal enum Language
+    {
+        Japanese = 1,
+        Chinese = 2
+    }
+}

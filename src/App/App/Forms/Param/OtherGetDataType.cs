@@ -1,0 +1,8 @@
+namespace SelroTia.Http.Response
+{
+    internal enum OtherGetDataType
+    {
+        FundSettlementLaw = 1,
+        SpecifiedCommericalTransactionLaw = 2
+    }
+}

@@ -1,0 +1,8 @@
+namespace SelroTia.Enum
+{
+    public enum OperatingSystem
+    {
+        Android=1,
+        iOS=2
+    }
+}

@@ -1,0 +1,8 @@
+namespace SelroTia.Http.Request
+{
+	internal class PurchaseCoinPreRequest
+	{
+		public uint userID;
+		public uint shopID;
+	}
+}

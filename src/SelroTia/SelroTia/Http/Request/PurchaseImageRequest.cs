@@ -1,0 +1,8 @@
+namespace SelroTia.Http.Request
+{
+	internal class PurchaseImageRequest
+	{
+		public uint userID;
+		public uint imageID;
+	}
+}

@@ -1,0 +1,7 @@
+namespace SelroTia.Http.Request
+{
+	internal class PurchaseListRequest
+	{
+		public uint userID;
+	}
+}

@@ -1,0 +1,7 @@
+namespace SelroTia.Http.Response
+{
+	internal class PurchaseCoinPreResponse : ResponseBase
+	{
+		public uint id;
+	}
+}

@@ -1,0 +1,7 @@
+namespace SelroTia.Http.Response
+{
+	internal class PurchaseCoinResponse : ResponseBase
+	{
+		public uint coin;
+	}
+}

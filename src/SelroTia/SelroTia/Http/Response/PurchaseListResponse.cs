@@ -1,0 +1,9 @@
+using SelroTia.Models;
+
+namespace SelroTia.Http.Response
+{
+	internal class PurchaseListResponse : ResponseBase
+	{
+		public ShopItem[] shopDataList;
+	}
+}

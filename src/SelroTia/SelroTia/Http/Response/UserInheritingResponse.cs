@@ -1,0 +1,7 @@
+namespace SelroTia.Http.Response
+{
+	internal class UserInheritingResponse : UserLoginResponse
+	{
+		public string password;
+	}
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Diagnostics;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace SelroTia.Utils
+{
+    static class CommonUtil
+    {
+        public static bool IsIOS
+        {
+            get { return "iOS" == Device.RuntimePlatform; }
+        }
+        public static bool IsAndroid
+        {
+            get { return "Android" == Device.RuntimePlatform; }
+        }
+        private static double m_width;
+        public static double Width
+        {
+            get
+            {
+                if (m_width == 0)
+                {
+                    var size = Application.Current.MainPage.Bounds;
+                    m_width = size.Width;
+                    if (size.Height < m_width)
+                    {
+                        m_width = size.Height;
+                    }
+                }
+                return m_width;
+            }
+        }
+        public static bool IsPage<T>() where T : Page
+        {
+            var pages = Application.Current.MainPage.Navigation.NavigationStack;
+            return typeof(T) == pages[pages.Count - 1].GetType();
+        }
+
+        public static async Task<ImageSource> CreateImageSource(uint id)
+        {
+            if (Device.RuntimePlatform == "Android")
+            {
+                var wWWWrapper = new WWWWrapper(string.Format("{0}?id={1}", "/data/image", id));
+                var stream = await wWWWrapper.Async();
+                return ImageSource.FromStream(() => stream);
+            }
+            else
+            {
+                return ImageSource.FromUri(new Uri(string.Format("{0}{1}?id={2}", WWWWrapper.BaseUrl, "/data/image", id)));
+            }
+        }
+
+        public static void Exit()
+        {
+            Process.GetCurrentProcess().CloseMainWindow();
+        }
+    }
+}
