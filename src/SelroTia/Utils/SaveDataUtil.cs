@@ -56,6 +56,11 @@ namespace SelroTia.Utils
             }
         }
 
+        public static void Write<T>(string path, T obj, string passwd)
+        {
+            Write(path, (object)obj, passwd);
+        }
+
         public static T Read<T>(string path) where T : class
         {
             return Read<T>(path, typeof(T).Name);

@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SelroTia.Utils;
-using SelroTia.Views.Base;
 using SelroTia.Managers;
 
 namespace SelroTia.Views
