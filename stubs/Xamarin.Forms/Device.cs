@@ -201,6 +201,8 @@ namespace Xamarin.Forms
                 var line = new string(' ', element.Value * 2) + element.Key.GetType().Name;
                 if (element.Key.XName != null)
                     line += " (" + element.Key.XName + ")";
+                if (element.Key.Parent is Grid)
+                    line += " [" + Grid.GetRow(element.Key) + "," + Grid.GetColumn(element.Key) + "]";
                 var text = Describe(element.Key);
                 s_output.WriteLine(string.IsNullOrEmpty(text) ? line : line + ": " + text);
             }

@@ -137,8 +137,8 @@ namespace SelroTia.Views
 
             // ビューに設定
             m_viewModel.Coin = dm.Coin;
-            m_viewModel.UserID = dm.UserData.id;
-            m_viewModel.Code = dm.UserData.passwd;
+            m_viewModel.UserID = dm.UserData?.id ?? 0;
+            m_viewModel.Code = dm.UserData?.passwd;
 
             // ボタンの表示切り替え
             EnvironmentBtn.IsVisible = dm.IsAdmin;
