@@ -305,7 +305,12 @@ namespace Xamarin.Forms
                 return;
             }
             var what = words[1];
-            var number = words[0] == "type" ? new List<double>() : words.Skip(2).Select(word => double.Parse(word, CultureInfo.InvariantCulture)).ToList();
+            var number = words[0] == "type" ? new List<double>() : words.Skip(2).Select(word => double.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : double.NaN).ToList();
+            if (number.Count < Array.IndexOf(new[] { "pick", "pan", "pinch" }, words[0]) + 1 || number.Any(double.IsNaN))
+            {
+                s_output.WriteLine("error: bad arguments: " + line);
+                return;
+            }
             if (words[0] == "tap" && s_alerts.Count > 0)
             {
                 var alert = s_alerts[0];
