@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
@@ -51,6 +52,18 @@ namespace Xamarin.Forms
             object style = null;
             if (Application.Current?.Resources?.TryGetValue(GetType().FullName, out style) == true)
                 ((Style)style).Apply(this);
+        }
+
+        internal void SetItems(IEnumerable items, NotifyCollectionChangedEventHandler changed, [CallerMemberName] string name = null)
+        {
+            var old = Get<IEnumerable>(null, name) as INotifyCollectionChanged;
+            if (!SetValue(name, items))
+                return;
+            if (old != null)
+                old.CollectionChanged -= changed;
+            if (items is INotifyCollectionChanged observed)
+                observed.CollectionChanged += changed;
+            changed(this, null);
         }
 
         internal Size Measure(double width, double height)
@@ -301,17 +314,7 @@ namespace Xamarin.Forms
         public IList ItemsSource
         {
             get { return Get<IList>(); }
-            set
-            {
-                var old = ItemsSource as INotifyCollectionChanged;
-                if (!Set(value))
-                    return;
-                if (old != null)
-                    old.CollectionChanged -= OnItemsChanged;
-                if (value is INotifyCollectionChanged items)
-                    items.CollectionChanged += OnItemsChanged;
-                OnItemsChanged(null, null);
-            }
+            set { SetItems(value, OnItemsChanged); }
         }
 
         public int SelectedIndex
@@ -417,17 +420,7 @@ namespace Xamarin.Forms
         public IEnumerable ItemsSource
         {
             get { return Get<IEnumerable>(); }
-            set
-            {
-                var old = ItemsSource as INotifyCollectionChanged;
-                if (!Set(value))
-                    return;
-                if (old != null)
-                    old.CollectionChanged -= Rebuild;
-                if (value is INotifyCollectionChanged items)
-                    items.CollectionChanged += Rebuild;
-                Rebuild(null, null);
-            }
+            set { SetItems(value, Rebuild); }
         }
 
         public object SelectedItem
