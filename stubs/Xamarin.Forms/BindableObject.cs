@@ -20,7 +20,6 @@ namespace Xamarin.Forms
         static readonly Dictionary<string, BindableProperty> s_all = new Dictionary<string, BindableProperty>();
 
         public string PropertyName { get; private set; }
-        public Type ReturnType { get; private set; }
         public object DefaultValue { get; private set; }
         public BindingMode DefaultBindingMode { get; private set; }
 
@@ -28,7 +27,7 @@ namespace Xamarin.Forms
             BindingMode defaultBindingMode = BindingMode.OneWay, object validateValue = null, object propertyChanged = null,
             object propertyChanging = null, object coerceValue = null, object defaultValueCreator = null)
         {
-            var property = new BindableProperty { PropertyName = propertyName, ReturnType = returnType, DefaultValue = defaultValue, DefaultBindingMode = defaultBindingMode };
+            var property = new BindableProperty { PropertyName = propertyName, DefaultValue = defaultValue, DefaultBindingMode = defaultBindingMode };
             s_all[declaringType.FullName + "." + propertyName] = property;
             return property;
         }

@@ -110,12 +110,8 @@ namespace Xamarin.Forms
 
     public class ScrollView : ContentView
     {
-        public double ScrollY { get; private set; }
-
         public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated)
         {
-            var view = element as VisualElement;
-            ScrollY = view == null ? 0 : Math.Max(0, view.Y + view.Height - Height);
             return Task.FromResult(true);
         }
 
@@ -212,7 +208,7 @@ namespace Xamarin.Forms
             view.SetValue("Grid.Column", value);
         }
 
-        double[] Lengths(List<GridLength> lengths, double available, double spacing, Func<View, int> index, Func<View, int, double> measure)
+        double[] Lengths(List<GridLength> lengths, double available, double spacing, Func<View, int> index, Func<View, double> measure)
         {
             var result = new double[lengths.Count];
             for (var i = 0; i < lengths.Count; i++)
@@ -220,7 +216,7 @@ namespace Xamarin.Forms
                 if (lengths[i].GridUnitType == GridUnitType.Absolute)
                     result[i] = lengths[i].Value;
                 else if (lengths[i].GridUnitType == GridUnitType.Auto || double.IsInfinity(available))
-                    result[i] = VisibleChildren.Where(child => Math.Min(index(child), lengths.Count - 1) == i).Select(child => measure(child, i)).DefaultIfEmpty(0).Max();
+                    result[i] = VisibleChildren.Where(child => Math.Min(index(child), lengths.Count - 1) == i).Select(measure).DefaultIfEmpty(0).Max();
             }
             var stars = lengths.Where(length => length.GridUnitType == GridUnitType.Star).Sum(length => length.Value);
             var rest = available - spacing * (lengths.Count - 1) - result.Sum();
@@ -237,9 +233,9 @@ namespace Xamarin.Forms
             var padding = Padding;
             var columnLengths = ColumnDefinitions.Select(column => column.Width).DefaultIfEmpty(GridLength.Star).ToList();
             var rowLengths = RowDefinitions.Select(row => row.Height).DefaultIfEmpty(GridLength.Star).ToList();
-            var widths = Lengths(columnLengths, width - padding.HorizontalThickness, ColumnSpacing, GetColumn, (child, i) => Outer(child, double.PositiveInfinity, double.PositiveInfinity).Width);
+            var widths = Lengths(columnLengths, width - padding.HorizontalThickness, ColumnSpacing, GetColumn, child => Outer(child, double.PositiveInfinity, double.PositiveInfinity).Width);
             columns = widths;
-            rows = Lengths(rowLengths, height - padding.VerticalThickness, RowSpacing, GetRow, (child, i) => Outer(child, widths[Math.Min(GetColumn(child), widths.Length - 1)], double.PositiveInfinity).Height);
+            rows = Lengths(rowLengths, height - padding.VerticalThickness, RowSpacing, GetRow, child => Outer(child, widths[Math.Min(GetColumn(child), widths.Length - 1)], double.PositiveInfinity).Height);
         }
 
         internal override Size MeasureCore(double width, double height)

@@ -128,7 +128,6 @@ namespace Xamarin.Forms
     public struct Color
     {
         public static readonly Color Default = new Color(-1, -1, -1, -1);
-        public static readonly Color Transparent = new Color(0, 0, 0, 0);
         public static readonly Color Black = new Color(0, 0, 0, 1);
         public static readonly Color White = new Color(1, 1, 1, 1);
         public static readonly Color Lime = new Color(0, 1, 0, 1);
