@@ -1,3 +1,5 @@
+using System.Net;
+using System.Text;
 using Plugin.InAppBilling;
 using Plugin.InAppBilling.Abstractions;
 using SelroTia.Utils;
@@ -237,6 +239,37 @@ namespace SelroTia.Tests
             var s = phone.Run("tap OK", "tap マイページ");
             Assert.Contains("Alert: エラー | 通信に失敗しました | [OK]", s[0]);
             Assert.Contains("Tabs: チャット アルバム [マイページ]", s[2]);
+        }
+
+        [Fact]
+        public void FailedLoginIsTriedAgainAtPullRefresh()
+        {
+            using var phone = new Phone();
+            var server = phone.Url;
+            phone.Url = "http://127.0.0.1:" + Phone.FreePort();
+            using var proxy = new HttpListener();
+            proxy.Prefixes.Add(phone.Url + "/");
+            proxy.Start();
+            Task.Run(async () =>
+            {
+                using var client = new HttpClient();
+                for (var first = true; proxy.IsListening; first = false)
+                {
+                    var context = proxy.GetContext();
+                    context.Response.StatusCode = 503;
+                    if (!first)
+                    {
+                        var body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                        var response = await client.PostAsync(server + context.Request.RawUrl, new StringContent(body, Encoding.UTF8, "application/json"));
+                        context.Response.StatusCode = (int)response.StatusCode;
+                        await response.Content.CopyToAsync(context.Response.OutputStream);
+                    }
+                    context.Response.Close();
+                }
+            });
+            var s = phone.Run("tap OK", "pull ItemsListView");
+            Assert.Contains("Alert: エラー | 只今サーバーメンテナンス中です | [OK]", s[0]);
+            Assert.Contains("放課後の約束", s[2]);
         }
 
         sealed class PayingBilling(string receipt) : IInAppBilling

@@ -176,6 +176,7 @@ namespace SelroTia.Managers
 				}
 				catch (HttpException)
 				{
+					this.m_lastLoginTime = null;
 				}
 				finally
 				{
