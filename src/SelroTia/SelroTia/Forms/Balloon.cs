@@ -101,6 +101,7 @@ namespace SelroTia.Forms
 					}
 					Device.BeginInvokeOnMainThread(delegate
 					{
+						this.m_absoluteLayout.Children.Clear();
 						this.m_absoluteLayout.Children.Add(this.CreateSector(namedSize, 0), new Point(num2, 0.0));
 						this.m_absoluteLayout.Children.Add(this.CreateSector(namedSize, 90), new Point(num4 - namedSize - num3, 0.0));
 						this.m_absoluteLayout.Children.Add(this.CreateSector(namedSize, 180), new Point(num4 - namedSize - num3, num5 - namedSize));
@@ -126,6 +127,7 @@ namespace SelroTia.Forms
 						if (flag4)
 						{
 							this.m_loadEnd();
+							this.m_loadEnd = null;
 						}
 					});
 				}
