@@ -138,6 +138,7 @@ namespace SelroTia.Tests
             Assert.Contains("Tabs: 聊天 相簿 [我的頁面]", s[2]);
             Assert.Contains("Button (PurchaseBtn): 購買金幣", s[2]);
             Assert.Contains("Picker (FilterPicker): 全部 [全部|未讀|已讀|收藏]", s[3]);
+            Assert.Contains("放學後的約定", s[3]);
             s = phone.Run("tap 放學後的約定", "back", "tap 我的頁面");
             Assert.Contains("Label: 欸，今天放學後有空嗎？", s[1]);
             Assert.Contains("Picker (LanguagePicker): 繁體中文 [日本語|繁體中文]", s[3]);

@@ -77,6 +77,7 @@ namespace SelroTia.Managers
 			{
 				this.SettingData.language = language;
 				this.SaveSettingData();
+				this.m_lastLoginTime = null;
 				Action onUpdateUI = this.OnUpdateUI;
 				if (onUpdateUI != null)
 				{
