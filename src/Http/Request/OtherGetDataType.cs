@@ -1,4 +1,4 @@
-namespace SelroTia.Http.Response
+namespace SelroTia.Http.Request
 {
     internal enum OtherGetDataType
     {

@@ -402,7 +402,7 @@ namespace SelroTia.Managers
 			try
 			{
 				WWWWrapper wwwWrapper = new WWWWrapper("/other/get_data");
-				result = await wwwWrapper.PostAsync<OtherGetDataResponse>(new OtherGetDataReqeust
+				result = await wwwWrapper.PostAsync<OtherGetDataResponse>(new OtherGetDataRequest
 				{
 					type = type,
 					language = this.SettingData.language

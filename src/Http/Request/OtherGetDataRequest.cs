@@ -1,6 +1,6 @@
-namespace SelroTia.Http.Response
+namespace SelroTia.Http.Request
 {
-	internal class OtherGetDataReqeust
+	internal class OtherGetDataRequest
 	{
 		public OtherGetDataType type;
 		public Language language;

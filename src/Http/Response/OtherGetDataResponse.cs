@@ -1,6 +1,4 @@
-using SelroTia.Http.Response;
-
-namespace SelroTia.Http.Request
+namespace SelroTia.Http.Response
 {
 	internal class OtherGetDataResponse : ResponseBase
 	{
