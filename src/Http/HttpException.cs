@@ -9,17 +9,11 @@ namespace SelroTia.Http
 		{
 			get
 			{
-				bool flag = this.StatusCode == HttpStatusCode.ServiceUnavailable;
-				string result;
-				if (flag)
+				if (this.StatusCode == HttpStatusCode.ServiceUnavailable)
 				{
-					result = "只今サーバーメンテナンス中です";
+					return "只今サーバーメンテナンス中です";
 				}
-				else
-				{
-					result = (base.Message ?? "通信エラーが発生しました");
-				}
-				return result;
+				return base.Message ?? "通信エラーが発生しました";
 			}
 		}
 		public HttpException(HttpStatusCode code)

@@ -34,8 +34,7 @@ namespace SelroTia.Managers
 		{
 			get
 			{
-				bool flag = DataManager.m_inst == null;
-				if (flag)
+				if (DataManager.m_inst == null)
 				{
 					DataManager.m_inst = new DataManager();
 				}
@@ -72,17 +71,12 @@ namespace SelroTia.Managers
 		}
 		public void UpdateLanguage(Language language)
 		{
-			bool flag = this.SettingData.language == language;
-			if (!flag)
+			if (this.SettingData.language != language)
 			{
 				this.SettingData.language = language;
 				this.SaveSettingData();
 				this.m_lastLoginTime = null;
-				Action onUpdateUI = this.OnUpdateUI;
-				if (onUpdateUI != null)
-				{
-					onUpdateUI();
-				}
+				this.OnUpdateUI?.Invoke();
 			}
 		}
 		private void SaveSettingData()
@@ -102,20 +96,8 @@ namespace SelroTia.Managers
 		}
 		public async Task Login()
 		{
-			bool flag = false;
-			bool flag2 = this.m_lastLoginTime != null;
-			if (flag2)
-			{
-				DateTime? lastLoginTime = this.m_lastLoginTime;
-				DateTime? dateTime = lastLoginTime.HasValue ? new DateTime?(lastLoginTime.GetValueOrDefault().AddMinutes(30.0)) : null;
-				bool hasValue = dateTime.HasValue;
-				if (hasValue)
-				{
-					flag = (DateTime.Now < dateTime.GetValueOrDefault());
-				}
-			}
-			bool flag3 = this.m_isDoLogin || flag;
-			if (flag3)
+			bool isLoggedInRecently = this.m_lastLoginTime != null && DateTime.Now < this.m_lastLoginTime.Value.AddMinutes(30.0);
+			if (this.m_isDoLogin || isLoggedInRecently)
 			{
 				do
 				{
@@ -125,23 +107,17 @@ namespace SelroTia.Managers
 			}
 			else
 			{
-				this.m_lastLoginTime = new DateTime?(DateTime.Now);
+				this.m_lastLoginTime = DateTime.Now;
 				Device.BeginInvokeOnMainThread(delegate
 				{
-					bool flag4 = this.OnLoginStart != null;
-					if (flag4)
-					{
-						this.OnLoginStart();
-					}
+					this.OnLoginStart?.Invoke();
 				});
 				this.m_isDoLogin = true;
 				try
 				{
-					bool flag5 = this.UserData == null;
-					if (flag5)
+					if (this.UserData == null)
 					{
-						WWWWrapper wwwWrapper = new WWWWrapper("/user/regist");
-						UserRegistResponse userRegistResponse = await wwwWrapper.PostAsync<UserRegistResponse>(new UserRegistRequest
+						UserRegistResponse userRegistResponse = await new WWWWrapper(API.USER_REGIST).PostAsync<UserRegistResponse>(new UserRegistRequest
 						{
 							language = this.SettingData.language,
 							os = this.m_platformInfo.OS
@@ -156,8 +132,7 @@ namespace SelroTia.Managers
 					}
 					else
 					{
-						WWWWrapper wwwWrapper2 = new WWWWrapper("/user/login");
-						UserLoginResponse res = await wwwWrapper2.PostAsync<UserLoginResponse>(new UserLoginRequest
+						UserLoginResponse res = await new WWWWrapper(API.USER_LOGIN).PostAsync<UserLoginResponse>(new UserLoginRequest
 						{
 							language = this.SettingData.language,
 							password = this.UserData.passwd,
@@ -186,20 +161,14 @@ namespace SelroTia.Managers
 			}
 			Device.BeginInvokeOnMainThread(delegate
 			{
-				bool flag8 = this.OnUpdateData != null;
-				if (flag8)
-				{
-					this.OnUpdateData();
-				}
+				this.OnUpdateData?.Invoke();
 			});
 		}
 		public async Task<bool> DoInheriting(uint userID, string code)
 		{
-			bool result;
 			try
 			{
-				WWWWrapper wwwWrapper = new WWWWrapper("/user/inheriting");
-				UserInheritingResponse userInheritingResponse = await wwwWrapper.PostAsync<UserInheritingResponse>(new UserInheritingRequest
+				UserInheritingResponse userInheritingResponse = await new WWWWrapper(API.USER_INHERITING).PostAsync<UserInheritingResponse>(new UserInheritingRequest
 				{
 					userID = userID,
 					password = code,
@@ -215,20 +184,14 @@ namespace SelroTia.Managers
 				this.Update(userInheritingResponse);
 				Device.BeginInvokeOnMainThread(delegate
 				{
-					bool flag = this.OnUpdateData != null;
-					if (flag)
-					{
-						this.OnUpdateData();
-					}
+					this.OnUpdateData?.Invoke();
 				});
 			}
 			catch (HttpException)
 			{
-				result = false;
-				return result;
+				return false;
 			}
-			result = true;
-			return result;
+			return true;
 		}
 		public async Task<bool> DoPurchaseImage(uint id)
 		{
@@ -265,11 +228,9 @@ namespace SelroTia.Managers
 		}
 		public async Task<bool> DoFavoriteChange(uint storyID, SelroTia.Enum.Favorite favorite)
 		{
-			bool result;
 			try
 			{
-				WWWWrapper wwwWrapper = new WWWWrapper("/favorite");
-				await wwwWrapper.PostAsync(new FavoriteRequest
+				await new WWWWrapper(API.FAVORITE).PostAsync(new FavoriteRequest
 				{
 					userID = this.UserData.id,
 					storyID = storyID,
@@ -278,11 +239,9 @@ namespace SelroTia.Managers
 			}
 			catch (HttpException)
 			{
-				result = false;
-				return result;
+				return false;
 			}
-			result = true;
-			return result;
+			return true;
 		}
 		public async Task<PurchaseListResponse> DoPurchaseList()
 		{
@@ -303,11 +262,9 @@ namespace SelroTia.Managers
 		}
 		public async Task<ChatGetResponse> DoChatGet(uint storyID)
 		{
-			ChatGetResponse result;
 			try
 			{
-				WWWWrapper wwwWrapper = new WWWWrapper("/chat/get");
-				result = await wwwWrapper.PostAsync<ChatGetResponse>(new ChatGetRequest
+				return await new WWWWrapper(API.CHAT_GET).PostAsync<ChatGetResponse>(new ChatGetRequest
 				{
 					userID = this.UserData.id,
 					storyID = storyID,
@@ -316,9 +273,8 @@ namespace SelroTia.Managers
 			}
 			catch (HttpException)
 			{
-				result = null;
+				return null;
 			}
-			return result;
 		}
 		public async Task<PurchaseCoinPreResponse> DoPurchaseCoinPre(uint id)
 		{
@@ -398,11 +354,9 @@ namespace SelroTia.Managers
 		}
 		public async Task<OtherGetDataResponse> DoOtherGetData(OtherGetDataType type)
 		{
-			OtherGetDataResponse result;
 			try
 			{
-				WWWWrapper wwwWrapper = new WWWWrapper("/other/get_data");
-				result = await wwwWrapper.PostAsync<OtherGetDataResponse>(new OtherGetDataRequest
+				return await new WWWWrapper(API.OTHER_GET_DATA).PostAsync<OtherGetDataResponse>(new OtherGetDataRequest
 				{
 					type = type,
 					language = this.SettingData.language
@@ -410,9 +364,8 @@ namespace SelroTia.Managers
 			}
 			catch (HttpException)
 			{
-				result = null;
+				return null;
 			}
-			return result;
 		}
 		private static DataManager m_inst;
 		private bool m_isDoLogin;

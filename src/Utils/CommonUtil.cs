@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Net.Http;
 using System.Threading.Tasks;
+using SelroTia.Enum;
 using Xamarin.Forms;
 
 namespace SelroTia.Utils
@@ -10,11 +11,11 @@ namespace SelroTia.Utils
     {
         public static bool IsIOS
         {
-            get { return "iOS" == Device.RuntimePlatform; }
+            get { return Device.iOS == Device.RuntimePlatform; }
         }
         public static bool IsAndroid
         {
-            get { return "Android" == Device.RuntimePlatform; }
+            get { return Device.Android == Device.RuntimePlatform; }
         }
         private static double m_width;
         public static double Width
@@ -41,15 +42,14 @@ namespace SelroTia.Utils
 
         public static async Task<ImageSource> CreateImageSource(uint id)
         {
-            if (Device.RuntimePlatform == "Android")
+            if (IsAndroid)
             {
-                var wWWWrapper = new WWWWrapper(string.Format("{0}?id={1}", "/data/image", id));
-                var stream = await wWWWrapper.Async();
+                var stream = await new WWWWrapper(string.Format("{0}?id={1}", API.DATA_IMAGE, id)).Async();
                 return ImageSource.FromStream(() => stream);
             }
             else
             {
-                return ImageSource.FromUri(new Uri(string.Format("{0}{1}?id={2}", WWWWrapper.BaseUrl, "/data/image", id)));
+                return ImageSource.FromUri(new Uri(string.Format("{0}{1}?id={2}", WWWWrapper.BaseUrl, API.DATA_IMAGE, id)));
             }
         }
 

@@ -62,7 +62,7 @@ namespace SelroTia.Views
                 item.SiwtchFavorite();
             }
             // お気に入り一覧の場合でお気に入りを外した場合は削除
-            if (FilterPicker.SelectedIndex == 3 && !item.IsFavorite)
+            if (FilterPicker.SelectedIndex == (int)Enum.ChatFilter.Favorite && !item.IsFavorite)
             {
                 await m_viewModel.Remove(item);
             }
