@@ -11,8 +11,7 @@ namespace SelroTia.Forms
 		{
 			get
 			{
-				bool flag = Balloon.m_maxWidth == 0.0;
-				if (flag)
+				if (Balloon.m_maxWidth == 0.0)
 				{
 					Balloon.m_maxWidth = CommonUtil.Width - 128.0;
 				}
@@ -27,8 +26,7 @@ namespace SelroTia.Forms
 		protected override void OnPropertyChanged(string propertyName = null)
 		{
 			base.OnPropertyChanged(propertyName);
-			bool flag = propertyName == "Text";
-			if (flag)
+			if (propertyName == "Text")
 			{
 				this.m_absoluteLayout.Children.Clear();
 				this.InitLayout();
@@ -49,11 +47,11 @@ namespace SelroTia.Forms
 		{
 			get
 			{
-				return (SelroTia.Enum.IconPos)base.GetValue(Balloon.property);
+				return (SelroTia.Enum.IconPos)base.GetValue(Balloon.IconPosProperty);
 			}
 			set
 			{
-				base.SetValue(Balloon.property, value);
+				base.SetValue(Balloon.IconPosProperty, value);
 			}
 		}
 		private bool IsLeft
@@ -65,66 +63,62 @@ namespace SelroTia.Forms
 		}
 		private void InitLayout()
 		{
-			double namedSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)) + 5.0;
-			double num = namedSize - 5.0;
-			double num2 = this.IsLeft ? namedSize : 0.0;
-			double num3 = this.IsLeft ? 0.0 : namedSize;
+			double radius = Device.GetNamedSize(NamedSize.Small, typeof(Label)) + 5.0;
+			double fontSize = radius - 5.0;
+			double leftMargin = this.IsLeft ? radius : 0.0;
+			double rightMargin = this.IsLeft ? 0.0 : radius;
 			Label bodyLabel = new Label
 			{
 				LineBreakMode = LineBreakMode.CharacterWrap,
 				TextColor = Color.Black,
-				FontSize = num,
-				MinimumWidthRequest = num,
+				FontSize = fontSize,
+				MinimumWidthRequest = fontSize,
 				Text = this.Text
 			};
 			bodyLabel.SizeChanged += delegate(object sender, EventArgs e)
 			{
-				bool flag = Balloon.MAX_WIDTH < bodyLabel.Width;
-				if (flag)
+				if (Balloon.MAX_WIDTH < bodyLabel.Width)
 				{
 					bodyLabel.WidthRequest = Balloon.MAX_WIDTH;
 				}
 				else
 				{
-					double num4 = bodyLabel.Width + namedSize * 2.0;
-					double num5 = bodyLabel.Height + namedSize;
-					bool flag2 = num4 < 54.0;
-					if (flag2)
+					double width = bodyLabel.Width + radius * 2.0;
+					double height = bodyLabel.Height + radius;
+					if (width < 54.0)
 					{
-						num4 = 54.0;
+						width = 54.0;
 					}
-					Console.WriteLine(num4);
-					bool flag3 = num5 < 37.0;
-					if (flag3)
+					Console.WriteLine(width);
+					if (height < 37.0)
 					{
-						num5 = 37.0;
+						height = 37.0;
 					}
 					Device.BeginInvokeOnMainThread(delegate
 					{
 						this.m_absoluteLayout.Children.Clear();
-						this.m_absoluteLayout.Children.Add(this.CreateSector(namedSize, 0), new Point(num2, 0.0));
-						this.m_absoluteLayout.Children.Add(this.CreateSector(namedSize, 90), new Point(num4 - namedSize - num3, 0.0));
-						this.m_absoluteLayout.Children.Add(this.CreateSector(namedSize, 180), new Point(num4 - namedSize - num3, num5 - namedSize));
-						this.m_absoluteLayout.Children.Add(this.CreateSector(namedSize, 270), new Point(num2, num5 - namedSize));
+						this.m_absoluteLayout.Children.Add(this.CreateSector(radius, 0), new Point(leftMargin, 0.0));
+						this.m_absoluteLayout.Children.Add(this.CreateSector(radius, 90), new Point(width - radius - rightMargin, 0.0));
+						this.m_absoluteLayout.Children.Add(this.CreateSector(radius, 180), new Point(width - radius - rightMargin, height - radius));
+						this.m_absoluteLayout.Children.Add(this.CreateSector(radius, 270), new Point(leftMargin, height - radius));
 						Color color = this.IsLeft ? Color.White : Color.Lime;
-						BoxView content = new BoxView
+						BoxView centerColumn = new BoxView
 						{
 							Color = color
 						};
-						this.m_absoluteLayout.Children.Add(content, new Rectangle(num2 + namedSize - 1.0, 0.0, num4 - namedSize * 3.0 + 1.0, num5), AbsoluteLayoutFlags.None);
-						BoxView content2 = new BoxView
+						this.m_absoluteLayout.Children.Add(centerColumn, new Rectangle(leftMargin + radius - 1.0, 0.0, width - radius * 3.0 + 1.0, height), AbsoluteLayoutFlags.None);
+						BoxView centerRow = new BoxView
 						{
 							Color = color
 						};
-						this.m_absoluteLayout.Children.Add(content2, new Rectangle(num2, namedSize - 1.0, num4 - namedSize, num5 - namedSize * 2.0 + 1.0), AbsoluteLayoutFlags.None);
-						Point position = this.IsLeft ? new Point(namedSize / 4.0, namedSize / 2.0) : new Point(num4 - namedSize - namedSize / 4.0, namedSize / 2.0);
-						Image image = this.CreateNozzle(namedSize);
-						this.m_absoluteLayout.Children.Add(image, position);
+						this.m_absoluteLayout.Children.Add(centerRow, new Rectangle(leftMargin, radius - 1.0, width - radius, height - radius * 2.0 + 1.0), AbsoluteLayoutFlags.None);
+						Point position = this.IsLeft ? new Point(radius / 4.0, radius / 2.0) : new Point(width - radius - radius / 4.0, radius / 2.0);
+						Image nozzle = this.CreateNozzle(radius);
+						this.m_absoluteLayout.Children.Add(nozzle, position);
 						this.m_absoluteLayout.Children.Remove(bodyLabel);
-						double x = this.IsLeft ? (num2 / 2.0 + namedSize) : (num2 / 2.0 + namedSize - image.Bounds.Width / 2.0);
-						this.m_absoluteLayout.Children.Add(bodyLabel, new Point(x, namedSize / 2.0));
-						bool flag4 = this.m_loadEnd != null;
-						if (flag4)
+						double x = this.IsLeft ? (leftMargin / 2.0 + radius) : (leftMargin / 2.0 + radius - nozzle.Bounds.Width / 2.0);
+						this.m_absoluteLayout.Children.Add(bodyLabel, new Point(x, radius / 2.0));
+						if (this.m_loadEnd != null)
 						{
 							this.m_loadEnd();
 							this.m_loadEnd = null;
@@ -137,28 +131,26 @@ namespace SelroTia.Forms
 		}
 		private Image CreateSector(double r, int rotation)
 		{
-			Image result = new Image
+			return new Image
 			{
 				Source = (this.IsLeft ? "sectorWhite.png" : "sectorLime.png"),
 				Rotation = rotation,
 				WidthRequest = r,
 				HeightRequest = r
 			};
-			return result;
 		}
 		private Image CreateNozzle(double r)
 		{
-			Image result = new Image
+			return new Image
 			{
 				Source = (this.IsLeft ? "nozzleWhite.png" : "nozzleLime.png"),
 				WidthRequest = r,
 				HeightRequest = r
 			};
-			return result;
 		}
 		private readonly AbsoluteLayout m_absoluteLayout = new AbsoluteLayout();
 		private static double m_maxWidth = 0.0;
-		public static readonly BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(Balloon), null, BindingMode.OneWay, null, null, null, null, null);
-		public static readonly BindableProperty property = BindableProperty.Create("IconPos", typeof(SelroTia.Enum.IconPos), typeof(Balloon), SelroTia.Enum.IconPos.None, BindingMode.OneWay, null, null, null, null, null);
+		public static readonly BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(Balloon), null);
+		public static readonly BindableProperty IconPosProperty = BindableProperty.Create("IconPos", typeof(SelroTia.Enum.IconPos), typeof(Balloon), SelroTia.Enum.IconPos.None);
 	}
 }

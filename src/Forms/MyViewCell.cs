@@ -14,6 +14,6 @@ namespace SelroTia.Forms
 				base.SetValue(MyViewCell.SelectedBackgroundColorProperty, value);
 			}
 		}
-		public static readonly BindableProperty SelectedBackgroundColorProperty = BindableProperty.Create("SelectedBackgroundColor", typeof(Color), typeof(MyViewCell), Color.Default, BindingMode.OneWay, null, null, null, null, null);
+		public static readonly BindableProperty SelectedBackgroundColorProperty = BindableProperty.Create("SelectedBackgroundColor", typeof(Color), typeof(MyViewCell), Color.Default);
 	}
 }

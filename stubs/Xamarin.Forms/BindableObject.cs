@@ -24,8 +24,7 @@ namespace Xamarin.Forms
         public BindingMode DefaultBindingMode { get; private set; }
 
         public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
-            BindingMode defaultBindingMode = BindingMode.OneWay, object validateValue = null, object propertyChanged = null,
-            object propertyChanging = null, object coerceValue = null, object defaultValueCreator = null)
+            BindingMode defaultBindingMode = BindingMode.OneWay)
         {
             var property = new BindableProperty { PropertyName = propertyName, DefaultValue = defaultValue, DefaultBindingMode = defaultBindingMode };
             s_all[declaringType.FullName + "." + propertyName] = property;
